@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class ScenesChanger : MonoBehaviour
+{
+    public void LoadPlayScene()
+    {
+        SceneManager.LoadScene("Game");
+    }
+}
