@@ -987,6 +987,7 @@ public class DungeonGen : MonoBehaviour
         screenCamera.gameObject.SetActive(false);
 
         byte[] newRoomTex = miniMapTexture.EncodeToPNG();
+        Directory.CreateDirectory(DataHolder.savesPath);
         File.WriteAllBytes(DataHolder.savesPath + "/map.png", newRoomTex);        
 
         miniMapTexture.Apply();

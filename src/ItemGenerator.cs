@@ -63,12 +63,25 @@ public class ItemGenerator : MonoBehaviour {
     }
 
     /// <summary>
-    /// Every argument is ignored and a random equipment item is always returned, so bag loot
-    /// settings do not affect what appears.
+    /// A failed roll of chance (0 to 100) gives null. A given prefab is made as it is; otherwise a
+    /// random item of the type's category gets the asked quality (RANDOM rolls it with the player's
+    /// magic find) and a name to match.
     /// </summary>
     public UIItem GenerateItem(GameObject prefabToSpawn, ItemType itemTypeToGenerate, ItemQuality itemQualityToGenerate, float chance)
     {
-        return GenerateRandomSimpleEquipmentItem();
+        if (Random.Range(0f, 100f) >= chance)
+            return null;
+
+        if (prefabToSpawn != null)
+            return InstantiateRandomItemFromArray(new GameObject[] { prefabToSpawn });
+
+        UIItem item = GenerateRandomSimpleItemOfType(ItemTypeToDetailedType(itemTypeToGenerate, ItemSubType.RANDOM));
+        if (item != null)
+        {
+            item.itemQuality = itemQualityToGenerate == ItemQuality.RANDOM ? GenerateItemQuality(DataHolder.Instance.player.stats.MagicFind) : itemQualityToGenerate;
+            item.itemName = GenerateItemName(item.itemName, item.itemQuality);
+        }
+        return item;
     }
 
     /// <summary>

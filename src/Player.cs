@@ -157,11 +157,11 @@ public class Player : MonoBehaviour
             Vector2 curInput = new Vector2(DataHolder.keys.GetAxisRaw("Horizontal"), DataHolder.keys.GetAxisRaw("Vertical"));
             // Input is normalised so diagonal movement is no faster than straight movement.
             moveVelocity = curInput.normalized * stats.MovementSpeed;
-            if (Input.GetAxisRaw("Horizontal") < 0 && !sprite.flipX)
+            if (curInput.x < 0 && !sprite.flipX)
             {
                 sprite.flipX = true;
             }
-            if (Input.GetAxisRaw("Horizontal") > 0 && sprite.flipX)
+            if (curInput.x > 0 && sprite.flipX)
             {
                 sprite.flipX = false;
             }
@@ -279,7 +279,7 @@ public class Player : MonoBehaviour
                 }
             }
 
-            if (Input.GetKeyDown(KeyCode.E))
+            if (Input.GetKeyDown(DataHolder.keys.useKey))
             {
                 // Interaction range is a 0.7 unit circle around the player; colliders without an
                 // Interactable are ignored.
@@ -329,21 +329,21 @@ public class Player : MonoBehaviour
             }
         }
 
-        if(Input.GetKeyDown(KeyCode.Q))
+        if(Input.GetKeyDown(DataHolder.keys.healKey))
         {
             ClickHealthPotion();
         }
 
-        if(Input.GetKeyDown(KeyCode.C))
+        if(Input.GetKeyDown(DataHolder.keys.manaHealKey))
         {
             ClickManaPotion();
         }
 
-        if(Input.GetKeyDown(KeyCode.I))
+        if(Input.GetKeyDown(DataHolder.keys.inventoryKey))
         {
             DataHolder.Instance.windowsManager.ToggleInventory();
         }
-        if (Input.GetKeyDown(KeyCode.P))
+        if (Input.GetKeyDown(DataHolder.keys.playerStatsKey))
         {
             DataHolder.Instance.windowsManager.ToggleCharacterWindow();
         }
@@ -672,9 +672,9 @@ public class Player : MonoBehaviour
 
     public void UpdatePlayerInterface()
     {
-        // The labels match the Q and C keys handled in Update.
-        healthDisplay.SetPotionDisplay(stats.healthPotionsCount, "Q");
-        manaDisplay.SetPotionDisplay(stats.manaPotionsCount, "C");
+        // The labels show the keys bound to the potions.
+        healthDisplay.SetPotionDisplay(stats.healthPotionsCount, DataHolder.keys.healKey.ToString());
+        manaDisplay.SetPotionDisplay(stats.manaPotionsCount, DataHolder.keys.manaHealKey.ToString());
         SetHealthBarPos(stats.health, stats.MaximumHealth);
         SetManaBarPos(stats.mana, stats.MaximumMana);
         playerUIScript.SetPlayerUIValues(stats);
