@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+#pragma warning disable SYSLIB0050 // the [Serializable] flag is how Unity tells what it copies
+
 namespace UnityEngine
 {
 	internal static class Cloner

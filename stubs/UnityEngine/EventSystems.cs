@@ -93,8 +93,7 @@ namespace UnityEngine.EventSystems
 				try { send(h); }
 				catch (Exception e)
 				{
-					Runtime.exceptions.Add(e);
-					Debug.Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+					Runtime.Report(e);
 				}
 			}
 			return handler;

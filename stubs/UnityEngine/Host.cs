@@ -55,6 +55,14 @@ namespace UnityEngine
 
 		public static void AddShader(string name) { Shader.Add(name); }
 
+		// The values set on a material, by property name, for the host to show.
+		public static Dictionary<string, float> MaterialFloats(Material material)
+		{
+			Dictionary<string, float> values = new Dictionary<string, float>();
+			foreach (KeyValuePair<int, float> p in material.floats) values[Shader.PropertyName(p.Key)] = p.Value;
+			return values;
+		}
+
 		public static void SetKey(KeyCode key, bool down)
 		{
 			if (down && Input.held.Add(key)) Input.pressed.Add(key);

@@ -61,6 +61,12 @@ namespace UnityEngine
 			if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1;
 			return id;
 		}
+
+		internal static string PropertyName(int id)
+		{
+			foreach (KeyValuePair<string, int> p in ids) if (p.Value == id) return p.Key;
+			return id.ToString();
+		}
 	}
 
 	public class Material : Object

@@ -62,8 +62,7 @@ namespace UnityEngine.Events
 				}
 				catch (TargetInvocationException e)
 				{
-					Runtime.exceptions.Add(e.InnerException);
-					Debug.Log(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " in " + call.methodName + "\n" + e.InnerException.StackTrace);
+					Runtime.Report(e.InnerException);
 				}
 			}
 		}
