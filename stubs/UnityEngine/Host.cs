@@ -50,6 +50,21 @@ namespace UnityEngine
 			Runtime.WakeAll(Runtime.SceneObjects());
 		}
 
+		// Ends the scene and forgets the input, the time and the errors, for a fresh start.
+		public static void Reset()
+		{
+			Runtime.Clear();
+			Physics2D.Clear();
+			Runtime.exceptions.Clear();
+			Input.held.Clear();
+			Input.pressed.Clear();
+			Input.pointer = Vector3.zero;
+			releaseAfterFrame.Clear();
+			pendingScene = null;
+			fixedTimeOwed = 0;
+			Time.timeScale = 1f;
+		}
+
 		// A prefab made by a scene builder: an asset outside the scene.
 		public static void MakePrefab(GameObject go) { Runtime.MakeAsset(go); }
 

@@ -101,11 +101,10 @@ namespace UnityEngine
 
 		internal static void Clear() { touching.Clear(); }
 
-		// Moves the bodies, then sends OnTriggerEnter2D to both sides of each pair that has just
-		// begun to overlap, where one of them is a trigger and one has a body.
+		// Sends OnTriggerEnter2D to both sides of each pair that has begun to overlap where the
+		// colliders stand, one of them a trigger and one with a body; then moves the bodies.
 		internal static void Step(float dt)
 		{
-			foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>()) body.Step(dt);
 			List<Collider2D> all = Colliders();
 			HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
 			for (int i = 0; i < all.Count; i++)
@@ -126,6 +125,7 @@ namespace UnityEngine
 			}
 			touching.Clear();
 			touching.UnionWith(now);
+			foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>()) body.Step(dt);
 		}
 	}
 

@@ -65,6 +65,7 @@ namespace UnityEngine
 			if (parentTransform != null) parentTransform.children.Remove(this);
 			parentTransform = newParent;
 			if (newParent != null) newParent.children.Add(this);
+			if (newParent != null && newParent.gameObject.isAsset && !gameObject.isAsset) Runtime.MakeAsset(gameObject, false);
 			if (worldPositionStays)
 			{
 				position = pos;
