@@ -156,7 +156,7 @@ namespace Example
 
 		void Show(GameObject go, string path)
 		{
-			output.WriteLine(path + Describe(go, true));
+			output.WriteLine(path + Describe(go, true) + (go.activeInHierarchy ? "" : " (hidden)"));
 			ShowChildren(go.transform, "  ", "");
 		}
 
@@ -193,7 +193,7 @@ namespace Example
 			Text text = go.GetComponent<Text>();
 			if (text != null && text.enabled) s.Append(" text=\"" + text.text.Replace("\r\n", "\\n").Replace("\n", "\\n") + "\"" + Colour(text.color));
 			Image image = go.GetComponent<Image>();
-			if (image != null && image.sprite != null && item == null) s.Append(" image=" + image.sprite.name + Colour(image.color));
+			if (image != null && image.sprite != null && item == null) s.Append(" image=" + (image.sprite.name.Length > 0 ? image.sprite.name : "drawn") + Colour(image.color));
 			RawImage raw = go.GetComponent<RawImage>();
 			if (raw != null && raw.texture is Texture2D tex) s.Append(" fog cleared=" + Cleared(tex));
 			InputField field = go.GetComponent<InputField>();
