@@ -129,8 +129,9 @@ public class NewGameMenu : MonoBehaviour {
     }
 
     public void OnNameValueChanged () {
-        // Hidden first so the message only ever reflects the current text.
+        // Hidden and turned off first so the message and Play only ever reflect the current text.
         errorMessageText.gameObject.SetActive (false);
+        PlayButton.interactable = false;
 
         if (inputField.text == string.Empty) {
             return;
