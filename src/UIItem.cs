@@ -374,6 +374,8 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
             {
                 this.transform.SetParent(originSlot.transform, false);
                 originSlot.SetupHighLight();
+                // A returned equipment piece counts toward the stats again.
+                DataHolder.Instance.player.UpdatePlayerStatsAndInterface();
             }
             else
             {
