@@ -50,7 +50,7 @@ namespace UnityEngine
 			Runtime.WakeAll(Runtime.SceneObjects());
 		}
 
-		// Ends the scene and forgets the input, the time and the errors, for a fresh start.
+		// Ends the scene and forgets the input, the time, the screen and quality settings and the errors, for a fresh start.
 		public static void Reset()
 		{
 			Runtime.Clear();
@@ -63,6 +63,8 @@ namespace UnityEngine
 			pendingScene = null;
 			fixedTimeOwed = 0;
 			Time.timeScale = 1f;
+			Screen.SetResolution(1600, 900, false);
+			QualitySettings.SetQualityLevel(2);
 		}
 
 		// A prefab made by a scene builder: an asset outside the scene.
