@@ -343,7 +343,7 @@ namespace Example
 
 		static PotionsDisplay Potions(string name, Transform canvas, float x)
 		{
-			RectTransform rt = Build.Rect(name, canvas, x, -410, 50, 60, typeof(PotionsDisplay));
+			RectTransform rt = Build.Rect(name, canvas, x, -410, 50, 60, typeof(Image), typeof(Button), typeof(PotionsDisplay));
 			Build.Image("Image", rt, 0, 0, 40, 40, Build.Sprite(name)).raycastTarget = false;
 			Build.Label("CountText", rt, 12, -14, "0", 24);
 			Build.Label("ButtonText", rt, -14, 20, "", 24);
@@ -479,6 +479,8 @@ namespace Example
 			player.fpsText = fps;
 			player.healthDisplay = healthPotions;
 			player.manaDisplay = manaPotions;
+			Build.Call(healthPotions.GetComponent<Button>().onClick, player, "ClickHealthPotion");
+			Build.Call(manaPotions.GetComponent<Button>().onClick, player, "ClickManaPotion");
 			player.itemTakeSound = Build.Clip("ItemTake");
 			player.goldTakeSound = Build.Clip("GoldTake");
 			player.usePotionSound = Build.Clip("UsePotion");

@@ -11,15 +11,6 @@ namespace Game.Tests
 		const string Shop = "Canvas/Shop/SlotsPanel/Slots/";
 		const string Eq = "Canvas/Character/SlotsPanel/Slots/";
 
-		// A new game of that class ("Warrior", "Wizard", "Rogue") started from the menu.
-		static Play NewGame(string playerClass)
-		{
-			Play play = new Play("Menu");
-			play.Run("click Canvas/MainMenu/NewGameButton", "type Canvas/NewGameMenu/NameField Hero",
-				"click Canvas/NewGameMenu/" + playerClass + "Button", "click Canvas/NewGameMenu/PlayButton", "frames 1");
-			return play;
-		}
-
 		static BulletNew[] FlyingBullets(Play play)
 		{
 			return play.Find("ObjectPooler").GetComponentsInChildren<BulletNew>().Where(b => b.gameObject.activeSelf).ToArray();
@@ -173,8 +164,9 @@ namespace Game.Tests
 		[Fact]
 		public void WeaponFiresItsSpreadWithCriticalHits()
 		{
-			using (Play play = NewGame("Rogue"))
+			using (Play play = new Play("Menu"))
 			{
+				play.NewGame("Hero", "Rogue");
 				play.Run("aim -12 12", "hold Mouse0 1");
 				BulletNew single = Assert.Single(FlyingBullets(play));
 				Assert.False(single.isCritical);
@@ -203,8 +195,9 @@ namespace Game.Tests
 		{
 			foreach ((string cls, string health, string mana, string strength, string weapon) in new[] {
 				("Warrior", "130 / 130", "70 / 70", "15", "Short Sword"), ("Wizard", "70 / 70", "130 / 130", "10", "Apprentice Staff") })
-				using (Play play = NewGame(cls))
+				using (Play play = new Play("Menu"))
 				{
+					play.NewGame("Hero", cls);
 					Assert.Contains(health, play.Show("Canvas/HealthBar"));
 					Assert.Contains(mana, play.Show("Canvas/ManaBar"));
 					Assert.Contains("text=\"" + strength + "\"", play.Show("Canvas/PlayerStats/Strength"));
@@ -238,8 +231,9 @@ namespace Game.Tests
 		[Fact]
 		public void SlotsAcceptOnlyTheirItems()
 		{
-			using (Play play = NewGame("Wizard"))
+			using (Play play = new Play("Menu"))
 			{
+				play.NewGame("Hero", "Wizard");
 				play.Run("key F1", "key F3", "click " + Shop + "Slot0/#1 right", "click " + Shop + "Slot4/#1 right", "click Canvas/Shop/CloseButton",
 					"key P", "drag " + Inv + "Slot0/#1 " + Eq + "WeaponSlot", "click " + Inv + "Slot0/#1 left 2", "drag " + Inv + "Slot1/#1 " + Eq + "ArmorSlot");
 				Assert.Contains("War Sword", play.Show(Inv + "Slot0"));

@@ -49,6 +49,15 @@ namespace Game.Tests
 
 		public string Show(string path) { return Run("show " + path); }
 
+		/// <summary>
+		/// A new game of that class ("Warrior", "Wizard", "Rogue") started from the menu.
+		/// </summary>
+		public void NewGame(string name, string playerClass)
+		{
+			Run("scene Menu", "click Canvas/MainMenu/NewGameButton", "type Canvas/NewGameMenu/NameField " + name,
+				"click Canvas/NewGameMenu/" + playerClass + "Button", "click Canvas/NewGameMenu/PlayButton", "frames 2");
+		}
+
 		public GameObject Find(string path) { return Commands.Find(path); }
 
 		public T Find<T>(string path) { return Commands.Find(path).GetComponent<T>(); }

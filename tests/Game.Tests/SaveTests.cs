@@ -12,12 +12,6 @@ namespace Game.Tests
 		const string SharedStash = "Canvas/SharedStash/SlotsPanel/Slots";
 		const string SavedGames = "Canvas/LoadGameMenu/SavedGames";
 
-		static void NewGame(Play play, string name, string classButton)
-		{
-			play.Run("scene Menu", "click Canvas/MainMenu/NewGameButton", "type Canvas/NewGameMenu/NameField " + name,
-				"click Canvas/NewGameMenu/" + classButton, "click Canvas/NewGameMenu/PlayButton", "frames 2");
-		}
-
 		static string Items(Play play, string slots)
 		{
 			return string.Join("\n", play.Find<SlotsScript>(slots).slots.Select((slot, i) => (slot.GetSlotItem(), i)).Where(s => s.Item1 != null)
@@ -55,7 +49,7 @@ namespace Game.Tests
 		{
 			using (Play play = new Play("Menu"))
 			{
-				NewGame(play, "Ann", "WizardButton");
+				play.NewGame("Ann", "Wizard");
 				play.Run("key F5", "click Canvas/SaveButton");
 				string items = Items(play, Inventory);
 				string shown = play.Run("scene Menu", "click Canvas/MainMenu/LoadGameButton", "show Canvas/LoadGameMenu");
@@ -83,7 +77,7 @@ namespace Game.Tests
 		{
 			using (Play play = new Play("Menu", 3))
 			{
-				NewGame(play, "Ann", "RogueButton");
+				play.NewGame("Ann", "Rogue");
 				play.Run("key E", "click Canvas/BagWindow(Clone)/TakeAllButton", "key F1", "key I", "drag " + Inventory + "/Slot1/#1 " + Inventory + "/Slot6");
 				play.Player.stats.level = 4;
 				play.Player.stats.xp = 123;
