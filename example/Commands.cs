@@ -230,7 +230,7 @@ namespace Example
 			return c == Color.white ? "" : " colour=" + Num(c.r) + "," + Num(c.g) + "," + Num(c.b) + "," + Num(c.a);
 		}
 
-		static string Num(float f) { return f.ToString("0.##", CultureInfo.InvariantCulture); }
+		static string Num(float f) { return (f == 0 ? 0f : f).ToString("0.##", CultureInfo.InvariantCulture); }
 
 		static int Cleared(Texture2D tex)
 		{
