@@ -8,16 +8,10 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public string name;
-	}
-
 	public static class SceneManager
 	{
 		// The current scene ends and the named one is built once the frame is over.
 		public static void LoadScene(string sceneName) { EngineHost.pendingScene = sceneName; }
-		public static Scene GetActiveScene() { return new Scene { name = EngineHost.SceneName }; }
 	}
 }
 
@@ -30,7 +24,6 @@ namespace UnityEngine
 		static float fixedTimeOwed;
 		internal static string pendingScene;
 
-		public static string SceneName { get; private set; }
 		public static List<Exception> Exceptions { get { return Runtime.exceptions; } }
 
 		public static void RegisterScene(string name, Action build) { builders[name] = build; }
@@ -43,7 +36,6 @@ namespace UnityEngine
 			pendingScene = null;
 			Runtime.Clear();
 			Physics2D.Clear();
-			SceneName = name;
 			Runtime.suspended++;
 			try { build(); }
 			finally { Runtime.suspended--; }
@@ -97,7 +89,6 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			Time.frameCount++;
 			Time.time += Time.deltaTime;
 			Runtime.Broadcast("Start");
 			fixedTimeOwed += Time.deltaTime;

@@ -27,7 +27,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
 		public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return pressed.Contains(KeyCode.Mouse0 + button); }
 		public static Vector3 mousePosition { get { return pointer; } }
 
 		public static float GetAxisRaw(string axis)
@@ -62,7 +61,6 @@ namespace UnityEngine
 		internal const float frameTime = 1f / 60f;
 		public static float timeScale = 1f;
 		public static float time { get; internal set; }
-		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float unscaledDeltaTime { get { return frameTime; } }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameTime * timeScale; } }

@@ -83,9 +83,6 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(int id, float value) { floats[id] = value; }
-		public void SetFloat(string name, float value) { floats[Shader.PropertyToID(name)] = value; }
-		public float GetFloat(int id) { return floats.TryGetValue(id, out float v) ? v : 0f; }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 	}
 
 	public class Camera : Behaviour

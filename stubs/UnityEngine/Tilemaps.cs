@@ -26,7 +26,6 @@ namespace UnityEngine.Tilemaps
 
 		public bool HasTile(Vector3Int position) { return tiles.ContainsKey(position); }
 		public TileBase GetTile(Vector3Int position) { return tiles.TryGetValue(position, out TileBase t) ? t : null; }
-		public T GetTile<T>(Vector3Int position) where T : TileBase { return GetTile(position) as T; }
 
 		public Vector3 CellToWorld(Vector3Int cell) { return transform.position + new Vector3(cell.x, cell.y, cell.z); }
 

@@ -100,7 +100,6 @@ namespace UnityEngine.Events
 		[NonSerialized] List<Action> listeners = new List<Action>();
 
 		public void AddListener(Action call) { (listeners ??= new List<Action>()).Add(call); }
-		public void RemoveListener(Action call) { listeners?.Remove(call); }
 
 		public void Invoke()
 		{
@@ -115,7 +114,6 @@ namespace UnityEngine.Events
 		[NonSerialized] List<Action<T0>> listeners = new List<Action<T0>>();
 
 		public void AddListener(Action<T0> call) { (listeners ??= new List<Action<T0>>()).Add(call); }
-		public void RemoveListener(Action<T0> call) { listeners?.Remove(call); }
 
 		public void Invoke(T0 arg)
 		{
