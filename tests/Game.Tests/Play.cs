@@ -50,11 +50,11 @@ namespace Game.Tests
 		public string Show(string path) { return Run("show " + path); }
 
 		/// <summary>
-		/// A new game of that class ("Warrior", "Wizard", "Rogue") started from the menu.
+		/// A new game of that class ("Warrior", "Wizard", "Rogue") started from the Menu scene.
 		/// </summary>
 		public void NewGame(string name, string playerClass)
 		{
-			Run("scene Menu", "click Canvas/MainMenu/NewGameButton", "type Canvas/NewGameMenu/NameField " + name,
+			Run("click Canvas/MainMenu/NewGameButton", "type Canvas/NewGameMenu/NameField " + name,
 				"click Canvas/NewGameMenu/" + playerClass + "Button", "click Canvas/NewGameMenu/PlayButton", "frames 2");
 		}
 
