@@ -374,8 +374,6 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
             {
                 this.transform.SetParent(originSlot.transform, false);
                 originSlot.SetupHighLight();
-                // A returned equipment piece counts toward the stats again.
-                DataHolder.Instance.player.UpdatePlayerStatsAndInterface();
             }
             else
             {
@@ -392,6 +390,9 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
             windowScript.transform.SetAsLastSibling();
             DataHolder.Instance.windowsManager.PlayPutItemSound();
         }
+        // Wherever the drag ends, a worn piece that is back in its equipment slot, returned or
+        // dropped on it, counts toward the stats again.
+        DataHolder.Instance.player.UpdatePlayerStatsAndInterface();
         DataHolder.isDragging = false;
     }
 

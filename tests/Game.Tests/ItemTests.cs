@@ -35,6 +35,9 @@ namespace Game.Tests
 				Assert.Contains("Leather Armor", play.Show(Eq + "ArmorSlot"));
 				Assert.Contains("Short Sword", play.Show(Inv + "Slot1"));
 				Assert.Contains("text=\"7\"", play.Show("Canvas/PlayerStats/Defense"));
+				play.Run("drag " + Eq + "WeaponSlot/#1 " + Eq + "WeaponSlot");
+				Assert.Contains("War Sword", play.Show(Eq + "WeaponSlot"));
+				Assert.Contains("text=\"16\"", play.Show("Canvas/PlayerStats/Damage"));
 
 				play.Run("click " + Eq + "HelmSlot/#1 right", "drag " + Eq + "ArmorSlot/#1 " + Inv + "Slot9");
 				Assert.DoesNotContain("item=", play.Show(Eq + "ArmorSlot") + play.Show(Eq + "HelmSlot"));
