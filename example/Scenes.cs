@@ -29,6 +29,8 @@ namespace Example
 		static readonly AudioClip buySellSound = Build.Clip("BuySell");
 		static readonly AudioClip wrongSound = Build.Clip("Wrong");
 		static readonly List<Sprite> skins = new List<Sprite> { Build.Sprite("Skin0"), Build.Sprite("Skin1"), Build.Sprite("Skin2") };
+		static readonly AudioMixer soundsMixer = Mixer("Sounds");
+		static readonly AudioMixer musicMixer = Mixer("Music");
 
 		static RectTransform Canvas()
 		{
@@ -102,8 +104,8 @@ namespace Example
 			settings.qualityDropDown.AddOptions(new List<string>(QualitySettings.names));
 
 			Transform sounds = subWindows[1].transform;
-			settings.soundsMixer = Mixer("Sounds");
-			settings.musicMixer = Mixer("Music");
+			settings.soundsMixer = soundsMixer;
+			settings.musicMixer = musicMixer;
 			Volume("SoundsVolume", sounds, 60, settings, "SetSoundsVolume");
 			Volume("MusicVolume", sounds, -20, settings, "SetMusicVolume");
 

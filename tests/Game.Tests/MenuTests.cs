@@ -68,6 +68,9 @@ namespace Game.Tests
 				Assert.Contains("System/Resolution option=0:\"1280x720\"", shown);
 				Assert.Contains("FullScreen on", shown);
 				Assert.Equal((1280, true), (Screen.width, Screen.fullScreen));
+				play.Run("scene Game");
+				play.Find<SettingsWindowScript>("Canvas/Settings").soundsMixer.GetFloat("volume", out sounds);
+				Assert.Equal(-60f, sounds);
 				play.NoErrors();
 			}
 		}
