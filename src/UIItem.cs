@@ -390,9 +390,12 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
             windowScript.transform.SetAsLastSibling();
             DataHolder.Instance.windowsManager.PlayPutItemSound();
         }
-        // Wherever the drag ends, a worn piece that is back in its equipment slot, returned or
-        // dropped on it, counts toward the stats again.
-        DataHolder.Instance.player.UpdatePlayerStatsAndInterface();
+        // Wherever the drag of a worn piece ends, back in its slot (returned or dropped on it) or
+        // elsewhere, the stats are recalculated from what is worn now, as OnBeginDrag did.
+        if (originSlot.GetThisSlotParentSlotsScript().slotsType == InventorySlotType.equipmentSlotsScript)
+        {
+            DataHolder.Instance.player.UpdatePlayerStatsAndInterface();
+        }
         DataHolder.isDragging = false;
     }
 
