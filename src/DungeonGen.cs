@@ -663,9 +663,10 @@ public class DungeonGen : MonoBehaviour
             // Runs after the tunnel is dug, so the fill spreads through the new corridor into the
             // target region.
             FloodFillRooms(rooms[index1].centerX, rooms[index1].centerY, rooms[index2].fillNumber);
+            int smallerRegionFill = rooms[index1].fillNumber;
             for (int i = 0; i < rooms.Count; i++)
             {
-                if (rooms[i].fillNumber == rooms[index1].fillNumber)
+                if (rooms[i].fillNumber == smallerRegionFill)
                 {
                     rooms[i].fillNumber = rooms[index2].fillNumber;
                 }
@@ -914,15 +915,14 @@ public class DungeonGen : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears a fixed 512x512 area from the origin, which covers a grid of up to 256 cells per side
-    /// after doubling; the inspector range allows up to 400.
+    /// Clears the area of the doubled grid from the origin.
     /// </summary>
     void ClearTiles(Tilemap tileMap)
     {
         var tempPos = Vector3Int.zero;
-        for (int y = 0; y < 512; y++)
+        for (int y = 0; y < realFloor.height; y++)
         {
-            for (int x = 0; x < 512; x++)
+            for (int x = 0; x < realFloor.width; x++)
             {
                 tempPos.x = x;
                 tempPos.y = y;
@@ -979,10 +979,16 @@ public class DungeonGen : MonoBehaviour
         screenCamera.targetTexture = rt;
         screenCamera.Render();
         RenderTexture.active = rt;
+        if (miniMapTexture != null)
+        {
+            Destroy(miniMapImage.sprite);
+            Destroy(miniMapTexture);
+        }
         miniMapTexture = new Texture2D(resolution, resolution, TextureFormat.RGB24, false);
         miniMapTexture.ReadPixels(new Rect(0, 0, resolution, resolution), 0, 0);
         RenderTexture.active = null;
         screenCamera.targetTexture = null;
+        Destroy(rt);
 
         screenCamera.gameObject.SetActive(false);
 
@@ -1058,7 +1064,7 @@ public class DungeonGen : MonoBehaviour
 
     /// <summary>
     /// Makes sure exactly two Teleport objects exist, links them to each other, and moves
-    /// teleports[1] one cell to the right of the chosen room's centre. With any other count,
+    /// the dungeon entrance teleport one cell to the right of the chosen room's centre. With any other count,
     /// nothing is linked or moved.
     /// </summary>
     void PlaceEntrancePortal(int farthestRoomNumber)
@@ -1080,7 +1086,7 @@ public class DungeonGen : MonoBehaviour
 
             if (dungeonStartTeleport != null)
             {
-                teleports[1].transform.position = floorTiles.CellToWorld(new Vector3Int(realRooms[farthestRoomNumber].centerX + 1, realRooms[farthestRoomNumber].centerY, 0));
+                dungeonStartTeleport.transform.position = floorTiles.CellToWorld(new Vector3Int(realRooms[farthestRoomNumber].centerX + 1, realRooms[farthestRoomNumber].centerY, 0));
                 Debug.Log("Everything fine with teleports");
             }
             else

@@ -81,6 +81,10 @@ namespace Game.Tests
 				play.Run("key M");
 				Assert.True(File.Exists(map));
 				Assert.NotEqual(at, entrance.transform.position);
+
+				gen.fieldWidth = gen.fieldHeight = 300;
+				play.Run("key M", "key M");
+				Assert.Equal(gen.realFloor.field.Cast<int>().Count(cell => cell != 0), gen.floorTiles.tileCount);
 				play.NoErrors();
 			}
 		}
