@@ -819,6 +819,15 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
                 DataHolder.Instance.log.Add(stat.GetNameString() + " increased by " + Mathf.Floor(stat.value).ToString(), Color.green);
             }
 
+            // A stack loses one potion; only the last one takes the item away.
+            if (count > 1)
+            {
+                count--;
+                RefreshCount();
+                DataHolder.Instance.player.UpdatePlayerStatsAndInterface();
+                return;
+            }
+
             //а потом удаляем зелье
             InventorySlot itemSlot = GetItemSlot();
             // Detaching before SetupHighLight lets the slot see itself as empty, because Destroy

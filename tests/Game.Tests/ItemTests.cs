@@ -50,9 +50,13 @@ namespace Game.Tests
 				play.Run("click Canvas/Dialog/YesButton");
 				Assert.DoesNotContain("item=", play.Show(Inv + "Slot1"));
 
+				play.Find<UIItem>(Inv + "Slot3/#1").count = 2;
 				play.Run("key P", "click " + Inv + "Slot3/#1 right");
 				Assert.Contains("Strength increased by 1", play.Show("Canvas/Log"));
 				Assert.Contains("text=\"16\"", play.Show("Canvas/PlayerStats/Strength"));
+				Assert.Contains("CountText text=\"1\"", play.Show(Inv + "Slot3"));
+				play.Run("click " + Inv + "Slot3/#1 right");
+				Assert.Contains("text=\"17\"", play.Show("Canvas/PlayerStats/Strength"));
 				Assert.DoesNotContain("item=", play.Show(Inv + "Slot3"));
 				play.NoErrors();
 			}
