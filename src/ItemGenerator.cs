@@ -117,15 +117,15 @@ public class ItemGenerator : MonoBehaviour {
     void LoadTextFiles()
     {
         TextAsset bindData = Resources.Load("Text/ItemsPrefix") as TextAsset;
-        // Splits on the platform newline; a file saved with other line endings stays as one line.
+        // Splits on either line ending, so a file saved on any platform gives one word a line.
         // Empty lines are dropped.
-        prefix = bindData.text.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+        prefix = bindData.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 
         bindData = Resources.Load("Text/ItemsAffix") as TextAsset;
-        affix = bindData.text.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+        affix = bindData.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 
         bindData = Resources.Load("Text/ItemsPreAffix") as TextAsset;
-        preAffix = bindData.text.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+        preAffix = bindData.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     /// <summary>

@@ -43,7 +43,7 @@ public class NewGameMenu : MonoBehaviour {
     void Start () {
         TextAsset affixNamesText = Resources.Load<TextAsset> ("Text/ItemsAffix");
         // One name per line; blank lines are dropped, so an empty file gives an empty array.
-        randomNames = affixNamesText.text.Split (new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+        randomNames = affixNamesText.text.Split (new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     public void ClickSetRandomName () {
