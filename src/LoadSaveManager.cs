@@ -198,10 +198,9 @@ public class LoadSaveManager : MonoBehaviour
 
     public bool LoadCharAndSlots(string playerName)
     {
-        // The playerName argument is not used; the folder comes from the current player's stats.
-        if (LoadSlots(DataHolder.Instance.windowsManager.stashWindow.GetWindowSlotsScript(), DataHolder.Instance.player.stats.playerName, "Stash") &&
-            LoadSlots(DataHolder.Instance.windowsManager.characterWindow.GetWindowSlotsScript(), DataHolder.Instance.player.stats.playerName, "Equipment") &&
-            LoadSlots(DataHolder.Instance.windowsManager.inventoryWindow.GetWindowSlotsScript(), DataHolder.Instance.player.stats.playerName, "Inventory"))
+        if (LoadSlots(DataHolder.Instance.windowsManager.stashWindow.GetWindowSlotsScript(), playerName, "Stash") &&
+            LoadSlots(DataHolder.Instance.windowsManager.characterWindow.GetWindowSlotsScript(), playerName, "Equipment") &&
+            LoadSlots(DataHolder.Instance.windowsManager.inventoryWindow.GetWindowSlotsScript(), playerName, "Inventory"))
         {
             return true;
         }

@@ -53,7 +53,6 @@ public class PlayerUI : MonoBehaviour {
     classText.text = GetClassString(stats.playerClass);
     pointsText.text = "Attribute Points: " + stats.AttributePoints.ToString();
     xpText.text = "Experience: " + stats.xp.ToString();
-    // The guard covers only this line; the xp bar below reads player without a check.
     if (DataHolder.Instance.player != null)
       xpToLevelUpText.text = "To LevelUp: " + DataHolder.Instance.player.GetXPToLevelUp();
     /* Offense */
@@ -78,7 +77,8 @@ public class PlayerUI : MonoBehaviour {
     /* Inventory */
     goldInventoryText.text = stats.gold.ToString();
     /* Bars */
-    xpBar.SetPosition(stats.xp, DataHolder.Instance.player.GetXPToLevelUp());
+    if (DataHolder.Instance.player != null)
+      xpBar.SetPosition(stats.xp, DataHolder.Instance.player.GetXPToLevelUp());
     mainHealthBar.SetPosition(stats.health, stats.MaximumHealth);
     mainManaBar.SetPosition(stats.mana, stats.MaximumMana);
   }

@@ -531,7 +531,7 @@ public class ToolTip : MonoBehaviour {
 					statSetted = false;
 				
 					// not all UITexts on ToolTip Object defined in Inspector
-					if (statIndex > 11) {
+					if (statIndex > 11 && i < item.stats.Count - 1) {
 						statText[statIndex - 1].text = "TOO MANY STATS: " + item.stats.Count.ToString();
 						break;
 					}
