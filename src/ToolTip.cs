@@ -121,9 +121,8 @@ public class ToolTip : MonoBehaviour {
 				if (item.itemType == ItemType.weapon) {
 					if (item.itemSubType == ItemSubType.bow || item.itemSubType == ItemSubType.staff) {
 						// Comparing a weapon this class cannot use is pointless, so the comparison
-						// tooltip is hidden. This assumes equipmentToolTip is assigned; on the
-						// secondary tooltip itself it is not.
-						equipmentToolTip.gameObject.SetActive(false);
+						// tooltip is hidden; the secondary tooltip itself has none.
+						if (itsMainToolTip) equipmentToolTip.gameObject.SetActive(false);
 						SetHeaderTextColorRed();
 					}
 				}
@@ -131,7 +130,7 @@ public class ToolTip : MonoBehaviour {
 			case PlayerClass.rogue:
 				if (item.itemType == ItemType.weapon) {
 					if (item.itemSubType == ItemSubType.sword || item.itemSubType == ItemSubType.staff) {
-						equipmentToolTip.gameObject.SetActive(false);
+						if (itsMainToolTip) equipmentToolTip.gameObject.SetActive(false);
 						SetHeaderTextColorRed();
 					}
 				}
@@ -139,7 +138,7 @@ public class ToolTip : MonoBehaviour {
 			case PlayerClass.wizard:
 				if (item.itemType == ItemType.weapon) {
 					if (item.itemSubType == ItemSubType.bow || item.itemSubType == ItemSubType.sword) {
-						equipmentToolTip.gameObject.SetActive(false);
+						if (itsMainToolTip) equipmentToolTip.gameObject.SetActive(false);
 						SetHeaderTextColorRed();
 					}
 				}

@@ -88,6 +88,11 @@ namespace Game.Tests
 				play.Run("hover " + Shop + "Slot2/#1");
 				Assert.Contains("HeaderText text=\"Hunting Bow\" colour=1,0,0,1", play.Show("Canvas/ToolTip"));
 				Assert.Contains("(hidden)", play.Show("Canvas/EquipmentToolTip/Header"));
+
+				play.Player.stats.playerClass = PlayerClass.wizard;
+				play.Run("hover " + Shop + "Slot0/#1");
+				Assert.Contains("HeaderText text=\"War Sword\" colour=1,0,0,1", play.Show("Canvas/ToolTip"));
+				Assert.Contains("(hidden)", play.Show("Canvas/EquipmentToolTip/Header"));
 				play.NoErrors();
 			}
 		}
