@@ -183,7 +183,7 @@ public class DungeonGen : MonoBehaviour
         public int distX;
         public int distY;
         public int distSum;
-        public int fromRoomNUMBER;
+        public int fromRoomNumber;
         public int index;
         public DistRoom(int distanceX, int distanceY, int roomIndex)
         {
@@ -608,7 +608,7 @@ public class DungeonGen : MonoBehaviour
                 distances.distX = Mathf.Abs(rooms[i].centerX - room.centerX);
                 distances.distY = Mathf.Abs(rooms[i].centerY - room.centerY);
                 distances.distSum = Mathf.Abs(rooms[i].centerX - room.centerX) + Mathf.Abs(rooms[i].centerY - room.centerY);
-                distances.fromRoomNUMBER = room.roomNumber;
+                distances.fromRoomNumber = room.roomNumber;
             }
         }
 
@@ -657,7 +657,7 @@ public class DungeonGen : MonoBehaviour
                 return x.distSum.CompareTo(y.distSum);
             });
 
-            int index1 = FindRoomIndex(roomDistances[0].fromRoomNUMBER);
+            int index1 = FindRoomIndex(roomDistances[0].fromRoomNumber);
             int index2 = roomDistances[0].index;
             MakeTunnelFromRoomToRoom(index1, index2);
             // Runs after the tunnel is dug, so the fill spreads through the new corridor into the
@@ -759,7 +759,7 @@ public class DungeonGen : MonoBehaviour
 
     /// <summary>
     /// Drops all fill labels: every nonzero cell becomes corridor, then room rectangles are
-    /// rewritten with room numbers. Here the loop variable x walks rows and y walks columns.
+    /// rewritten with room numbers.
     /// </summary>
     void RepaintAll()
     {        
@@ -773,11 +773,11 @@ public class DungeonGen : MonoBehaviour
 
         for (int i = 0; i < rooms.Count; i++)
         {
-            for (int x = rooms[i].cornerY; x < rooms[i].cornerY + rooms[i].height; x++)
+            for (int y = rooms[i].cornerY; y < rooms[i].cornerY + rooms[i].height; y++)
             {
-                for (int y = rooms[i].cornerX; y < rooms[i].cornerX + rooms[i].width; y++)
+                for (int x = rooms[i].cornerX; x < rooms[i].cornerX + rooms[i].width; x++)
                 {
-                    floor.field[y, x] = rooms[i].roomNumber;
+                    floor.field[x, y] = rooms[i].roomNumber;
                 }
             }
         }
