@@ -116,16 +116,16 @@ public class ItemGenerator : MonoBehaviour {
 
     void LoadTextFiles()
     {
-        TextAsset bindData = Resources.Load("Text/ItemsPrefix") as TextAsset;
+        TextAsset wordsText = Resources.Load("Text/ItemsPrefix") as TextAsset;
         // Splits on either line ending, so a file saved on any platform gives one word a line.
         // Empty lines are dropped.
-        prefix = bindData.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+        prefix = wordsText.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 
-        bindData = Resources.Load("Text/ItemsAffix") as TextAsset;
-        affix = bindData.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+        wordsText = Resources.Load("Text/ItemsAffix") as TextAsset;
+        affix = wordsText.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 
-        bindData = Resources.Load("Text/ItemsPreAffix") as TextAsset;
-        preAffix = bindData.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+        wordsText = Resources.Load("Text/ItemsPreAffix") as TextAsset;
+        preAffix = wordsText.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     /// <summary>
@@ -148,8 +148,8 @@ public class ItemGenerator : MonoBehaviour {
                     case ItemSubType.RANDOM:
                         // The integer Random.Range excludes its upper bound, so this yields 0, 1
                         // or 2 and the default case is not reached.
-                        int rI = Random.Range(0, 3);
-                        switch (rI)
+                        int randomWeaponIndex = Random.Range(0, 3);
+                        switch (randomWeaponIndex)
                         {
                             case 0: return ItemDetailedType.swords;
                             case 1: return ItemDetailedType.staffs;
@@ -222,8 +222,8 @@ public class ItemGenerator : MonoBehaviour {
     /// </summary>
     public GameObject[] GetRandomWeaponArray()
     {
-        int rI = Random.Range(0, 3);
-        switch (rI)
+        int randomIndex = Random.Range(0, 3);
+        switch (randomIndex)
         {
             case 0: return prefabDictionary[ItemDetailedType.swords];
             case 1: return prefabDictionary[ItemDetailedType.staffs];
@@ -239,8 +239,8 @@ public class ItemGenerator : MonoBehaviour {
     /// </summary>
     public GameObject[] GetRandomEquipmentArray()
     {
-        int rI = Random.Range(0, 10);
-        switch (rI)
+        int randomIndex = Random.Range(0, 10);
+        switch (randomIndex)
         {
             case 0: return prefabDictionary[ItemDetailedType.armors];
             case 1: return prefabDictionary[ItemDetailedType.boots];
@@ -262,10 +262,9 @@ public class ItemGenerator : MonoBehaviour {
     /// </summary>
     UIItem InstantiateRandomItemFromArray(GameObject[] prefabArray)
     {
-        int randomItemIndex;
-        randomItemIndex = Random.Range(0, prefabArray.Length);
+        int randomItemIndex = Random.Range(0, prefabArray.Length);
 
-        GameObject newItemGameObject = (GameObject)Instantiate(prefabArray[randomItemIndex], Vector3.zero, Quaternion.identity);
+        GameObject newItemGameObject = Instantiate(prefabArray[randomItemIndex], Vector3.zero, Quaternion.identity);
         UIItem uiItem = newItemGameObject.GetComponent<UIItem>();
         if (uiItem == null)
         {
@@ -438,9 +437,9 @@ public class ItemGenerator : MonoBehaviour {
         // earlier values, and a longer setup array overflows the 5 slots.
         for (int i = 1; i < randomSetup.qualityChance.Length; i++)
         {
-            workQualityChance[i] = randomSetup.qualityChance[i] * (1 + (float)magicFind / 100f);
+            workQualityChance[i] = randomSetup.qualityChance[i] * (1 + magicFind / 100f);
         }
-        workQualityChance[0] = randomSetup.qualityChance[0] / (1 + (float)magicFind / 100f);
+        workQualityChance[0] = randomSetup.qualityChance[0] / (1 + magicFind / 100f);
         
        
         // The roll is on 0 to 100, so the slot values are read as percentages whose sum may exceed

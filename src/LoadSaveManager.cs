@@ -583,8 +583,7 @@ public class LoadSaveManager : MonoBehaviour
     {
         try
         {
-            FileInfo fileInfo;
-            fileInfo = new FileInfo(pathToFile);
+            FileInfo fileInfo = new FileInfo(pathToFile);
 
             LongAndString lw = new LongAndString();
             // Display text uses the local culture's short date and time formats.

@@ -57,8 +57,8 @@ public class Player : MonoBehaviour
 
     PlayerUI playerUIScript;
     bool isInteracting = false;
-    float decideValue = 0;
-    bool decideBool = false;
+    float shotDamage = 0;
+    bool isCriticalShot = false;
 
     private void Awake()
     {
@@ -189,18 +189,18 @@ public class Player : MonoBehaviour
                     // Crit roll: Range(0, 100f) is compared to CriticalChance as a percentage, so
                     // a chance of 0 can still crit on an exact 0 draw and 100 or more always
                     // crits.
-                    decideBool = UnityEngine.Random.Range(0, 100f) <= stats.CriticalChance;
-                    decideValue = stats.Damage;
-                    if (decideBool)
+                    isCriticalShot = UnityEngine.Random.Range(0, 100f) <= stats.CriticalChance;
+                    shotDamage = stats.Damage;
+                    if (isCriticalShot)
                     {
                         // CriticalDamage is a percentage bonus on top of base damage, e.g. Damage
                         // 20 with CriticalDamage 50 gives 20 * 1.5 = 30.
-                        decideValue *= 1 + (stats.CriticalDamage / 100);
+                        shotDamage *= 1 + (stats.CriticalDamage / 100);
                     }
 
                     // The projectile starts 0.3 units along the aim direction so it spawns outside
                     // the player's own position.
-                    handWeaponItem.Shoot(transform.position + shootDir * 0.3f, shootDir, decideValue, decideBool);
+                    handWeaponItem.Shoot(transform.position + shootDir * 0.3f, shootDir, shotDamage, isCriticalShot);
                     // The weapon's FireRate stat is used directly as the seconds to wait before
                     // the next shot.
                     shotPause = handWeaponItem.GetStatValueByType(ItemMagicStatsType.FireRate);
@@ -312,8 +312,7 @@ public class Player : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.Z))
         {
             GameObject enemy = ObjectPooler.Instance.SpawnFromPool("GreenSlug", transform.position);
-            Monster temp = enemy.GetComponent<Monster>();
-            temp.Spawn();
+            enemy.GetComponent<Monster>().Spawn();
         }
 
         if (Input.GetKeyDown(KeyCode.F2))

@@ -275,8 +275,8 @@ public class PlayerStats {
   /// </summary>
   void CreateStartingWeapon(GameObject startingWeapon)
   {
-    GameObject WeaponObject = GameObject.Instantiate(startingWeapon, Vector3.zero, Quaternion.identity) as GameObject;
-    UIItem item = WeaponObject.GetComponent<UIItem>();
+    GameObject weaponObject = GameObject.Instantiate(startingWeapon, Vector3.zero, Quaternion.identity);
+    UIItem item = weaponObject.GetComponent<UIItem>();
     item.prefabName = startingWeapon.name;
     DataHolder.Instance.player.handWeaponSlot.PutItemInSlot(item);
   }
@@ -302,7 +302,7 @@ public class PlayerStats {
         CreateWarrior();
         break;
       case PlayerClass.rogue:
-        CreateArcher();
+        CreateRogue();
         break;
       case PlayerClass.wizard:
         CreateWizard();
@@ -331,7 +331,7 @@ public class PlayerStats {
     CreateStartingWeapon(DataHolder.Instance.player.startingSword);
   }
 
-  void CreateArcher()
+  void CreateRogue()
   {
     Debug.Log("Creating new rogue");
     playerClass = PlayerClass.rogue;
@@ -387,10 +387,10 @@ public class PlayerStats {
   public void GetAllEquipmentStats(SlotsScript equipmentSlotsScript)
   {
     equipmentStats.Clear();
-    UIItem[] slotsScripts = equipmentSlotsScript.GetAllItems();
-    if (slotsScripts.Length > 0)
+    UIItem[] items = equipmentSlotsScript.GetAllItems();
+    if (items.Length > 0)
     {
-      foreach(UIItem item in slotsScripts)
+      foreach(UIItem item in items)
       {
         if (item.stats.Count > 0)
         {

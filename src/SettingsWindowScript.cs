@@ -66,9 +66,7 @@ public class SettingsWindowScript : MonoBehaviour
         currentResolutionIndex = 0;
         for (int i = 0; i < resolutions.Length; i++)
         {
-            string option;
-            option = resolutions[i].width + "x" + resolutions[i].height;
-            options.Add(option);
+            options.Add(resolutions[i].width + "x" + resolutions[i].height);
             // находим текущее разрешение
             if (resolutions[i].width == Screen.currentResolution.width)
             {

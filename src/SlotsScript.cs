@@ -102,8 +102,7 @@ public class SlotsScript : MonoBehaviour
 
     public bool isFull()
     {
-        InventorySlot index = GetFreeSlot();
-        return index == null;
+        return GetFreeSlot() == null;
     }
 
     // Количество предметов (по кол-ву занятых слоотов).
@@ -183,10 +182,10 @@ public class SlotsScript : MonoBehaviour
 
     public bool PutItemInFreeSlot(UIItem item)
     {
-        InventorySlot slotIndex = GetFreeSlot();
-        if (slotIndex != null)
+        InventorySlot freeSlot = GetFreeSlot();
+        if (freeSlot != null)
         {
-            return slotIndex.PutItemInSlot(item);
+            return freeSlot.PutItemInSlot(item);
         }
         return false;
     }
@@ -221,7 +220,6 @@ public class SlotsScript : MonoBehaviour
         {
             return null;
         }
-        UIItem item = slots[slotNumber].GetSlotItem();
-        return item;
+        return slots[slotNumber].GetSlotItem();
     }
 }

@@ -20,7 +20,6 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
 
     [Header("Можно поменять цвет спрайта")]
     public Color customColor = Color.white;
-    private float PiDiv180 = (Mathf.PI / 180f);
     private float calcAngle;
 
     [Header("Для оружия имя буллетов в Pool")]
@@ -131,8 +130,7 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
 
     public bool HasStat(ItemMagicStatsType statType)
     {
-        var stat = stats.Find(s => s.statType == statType);
-        return stat != null;
+        return stats.Find(s => s.statType == statType) != null;
     }
 
     /// <summary>
@@ -299,8 +297,7 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
     {
         if (transform.parent != null)
         {
-            var thisSlot = transform.parent.GetComponent<InventorySlot>();
-            return thisSlot;
+            return transform.parent.GetComponent<InventorySlot>();
         }
         else
         {
@@ -938,14 +935,14 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
                         // Recomputed so the bullet's sprite turns to match its rotated direction,
                         // not the original aim.
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, -4f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
                         break;
                     // Three bullets: one along the aim direction with the turnAngle set above,
@@ -953,21 +950,21 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
                     case 3:
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, direction, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, direction, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, 8f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, -8f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
                         break;
                     // Four bullets at +12, +4, -4 and -12 degrees, an even spread with no centre
@@ -977,42 +974,42 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, 12f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, 4f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, -4f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, -12f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
                         break;
                     // Five bullets: the centre one plus pairs at 8 and 16 degrees on each side.
                     case 5:
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, direction, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, direction, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, 16f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
 
@@ -1021,14 +1018,14 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, 8f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, -8f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
 
 
@@ -1036,14 +1033,14 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
                         bullet = newBullet.GetComponent<BulletNew>();
                         tempDirection = RotateVector(directionAngle, -16f);
                         turnAngle = -Vector3.SignedAngle(transform.up, tempDirection, transform.forward);
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, tempDirection, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
                         break;
                     // One bullet straight along the aim direction.
                     default:
                         newBullet = ObjectPooler.Instance.SpawnFromPool("PlayerBullet", pos);
                         bullet = newBullet.GetComponent<BulletNew>();
-                        bullet.GetComponent<BulletNew>().Setup(bulletSprite, bulletParticles, direction, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
+                        bullet.Setup(bulletSprite, bulletParticles, direction, turnAngle, bulletSpeed, bulletTimeToLive, false, 0f, 0f, finalDamage, isCritical, DataHolder.Instance.player.gameObject);
                         bullet.spriteRenderer.sharedMaterial = DataHolder.Instance.bulletManager.GetGlowMaterial(bulletGlowColor);
                         break;
                 }
@@ -1070,8 +1067,8 @@ public class UIItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
     /// </summary>
     private Vector3 RotateVector(float directionAngle, float rotateAngle)
     {
-        // PiDiv180 converts degrees to radians, as Mathf.Cos and Mathf.Sin expect.
-        calcAngle = PiDiv180 * (directionAngle + rotateAngle);
+        // Degrees are converted to radians, as Mathf.Cos and Mathf.Sin expect.
+        calcAngle = Mathf.Deg2Rad * (directionAngle + rotateAngle);
         return new Vector3(Mathf.Cos(calcAngle), Mathf.Sin(calcAngle));
     }
 }

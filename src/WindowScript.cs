@@ -12,11 +12,9 @@ public class WindowScript : MonoBehaviour, IPointerClickHandler {
 	/// dimensions into screen pixels, for example 1.5 for a 1080 screen with a 720 reference.
 	/// </summary>
 	private void OnEnable() {
-		float screenScaleRatio;
-
 		// If both values are integers, this division truncates, so for example 1080/720 would give
 		// 1, not 1.5.
-		screenScaleRatio = Screen.height / DataHolder.Instance.canvasScalerYresolution;
+		float screenScaleRatio = Screen.height / DataHolder.Instance.canvasScalerYresolution;
 
 		RectTransform myRectTransform = GetComponent<RectTransform>();
 		Vector2 halfWindowsSize = Vector2.zero;
@@ -129,8 +127,7 @@ public class WindowScript : MonoBehaviour, IPointerClickHandler {
 
 
 				for (int i = 0; i < itemsToTake.Length; i++) {
-						InventorySlot freeSlot = null;
-						freeSlot = thisSlotsInventory.GetFreeSlot();
+						InventorySlot freeSlot = thisSlotsInventory.GetFreeSlot();
 						
 						if (freeSlot == null) {
 								DataHolder.Instance.log.Add("Inventory is full!", Color.red);
