@@ -63,16 +63,18 @@ namespace UnityEngine
 			return copy;
 		}
 
+		// Base class fields first, each class's in declaration order.
 		internal static List<FieldInfo> SerializedFields(Type type)
 		{
 			if (fieldCache.TryGetValue(type, out List<FieldInfo> list)) return list;
 			list = new List<FieldInfo>();
 			for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 			{
+				int at = 0;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-					if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) list.Add(f);
+					if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) list.Insert(at++, f);
 				}
 			}
 			fieldCache[type] = list;
